@@ -19,7 +19,7 @@ namespace TodayScreenData
         static extern private void TodayScreenDataMgr_getTodayData(IntPtr pMapBase, StringBuilder Html, ref int pdwHeight, ref int pdwTicks);
 
         [DllImport("TodayScreenDataMgr.dll")]
-        static extern private int TodayScreenDataMgr_setTodayData(IntPtr pMapBase, string Html, int pdwHeight);
+        static extern private int TodayScreenDataMgr_setTodayData(IntPtr pMapBase, string Html, int dwHeight);
         
         [DllImport("TodayScreenDataMgr.dll")]
         static extern private int TodayScreenDataMgr_TodayDataChanged(IntPtr pMapBase, int dwTicks);
