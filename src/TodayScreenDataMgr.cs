@@ -70,12 +70,12 @@ namespace TodayScreenData
 		{
 		    // Capacity is maxHtml, which stays 0 until Open has succeeded, so calling this before
 		    // Open passes a zero-capacity buffer.
-		    StringBuilder CMHTML = new StringBuilder(maxHtml);
+		    StringBuilder htmlBuffer = new StringBuilder(maxHtml);
 		    
 			// changeTicks is overwritten with the ticks read back, so a later IsDataChanged
 			// compares against this read rather than an earlier write.
-			TodayScreenDataMgr_getTodayData(mapBase, CMHTML, ref Height, ref changeTicks);
-			Html = CMHTML.ToString();
+			TodayScreenDataMgr_getTodayData(mapBase, htmlBuffer, ref Height, ref changeTicks);
+			Html = htmlBuffer.ToString();
 		}
 		
 		public void SetData(String Html, int Height)
